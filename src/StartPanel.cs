@@ -59,10 +59,8 @@ public class StartPanel : MonoBehaviour
             levelItemList.Add(levelItem);
         }
 
-        float sumItemCount = grid.transform.childCount;
+        int sumItemCount = grid.transform.childCount;
         int constaintCount = 4;
-        // Height uses float division, so the row count is fractional: 10 items give 13/4 = 3.25
-        // rows of cells plus 2.25 gaps.
         float height = (sumItemCount + constaintCount - 1) / constaintCount * grid.cellSize.y + 3;
         height += (((sumItemCount + constaintCount - 1) / constaintCount) - 1) * grid.spacing.y;
         grid.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
