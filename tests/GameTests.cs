@@ -249,7 +249,7 @@ public class GameTests : IDisposable
         AudioSource audioSource = gameManager.soundManager.audioSource;
         gamePanel.OnSoundClick();
         Assert.True(gamePanel.closeSoundFlg.activeSelf);
-        Assert.Equal(0, PlayerPrefs.GetInt("Sound", 1));
+        Assert.False(CommonDefine.GetSound());
         audioSource.playedClips.Clear();
         Engine.Step(1);
         Assert.Empty(audioSource.playedClips);
