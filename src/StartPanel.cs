@@ -80,7 +80,7 @@ public class StartPanel : MonoBehaviour
 
         // Scrolls so the row holding the next unplayed level sits about two rows from the top;
         // with 4 per row and level 8 passed, next is 9, row 2, offset 0.
-        int moveDis = maxPassLevl / grid.constraintCount;
+        int moveDis = (maxPassLevl - 1) / grid.constraintCount;
 
         grid.transform.localPosition = new Vector3(0, (moveDis - 2) * (grid.cellSize.y + grid.spacing.y),0);
        
