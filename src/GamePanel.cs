@@ -147,7 +147,7 @@ public class GamePanel : MonoBehaviour
                 bool hasGameOver = false;
                 foreach (PreZiItem preZiItem in ziItemList)
                 {
-                    if (preZiItem.ziIndex == zhaDanZiLevel)
+                    if (preZiItem.ziIndex == GeZiLie / 2)
                     {
                         GameManager.gameManagerInsta.DoGameOver(false);
                         hasGameOver = true;
@@ -166,7 +166,7 @@ public class GamePanel : MonoBehaviour
                 currentZiItem = ziGo.GetComponent<PreZiItem>();
                 // New pieces always start in row 0 at column 3, the spawn cell also used for the
                 // game-over test.
-                currentZiItem.ziIndex = zhaDanZiLevel;
+                currentZiItem.ziIndex = GeZiLie / 2;
                 ziGo.transform.localPosition = new Vector3(0, -100 + clickTiaoGrid.cellSize.y/2f - 70f + 8, 0);
 
                 ziItemList.Add(currentZiItem);
@@ -238,7 +238,7 @@ public class GamePanel : MonoBehaviour
                     // forming it clears every other piece on the board for one point each.
                     string teShuZi = string.Empty; 
                     bool hasTeShuZi = false;
-                    if (currentGameLevel >= 3)
+                    if (currentGameLevel >= zhaDanZiLevel)
                     {
                         foreach (var kvp in gameLevelData.zuHeZiDatas)
                         {
@@ -816,7 +816,7 @@ public class GamePanel : MonoBehaviour
             diaoLuoZiText.text += ziData.Value;
         }
 
-        if (currentGameLevel >= 3)
+        if (currentGameLevel >= zhaDanZiLevel)
         {
             string teShuZi = string.Empty;
             foreach (var kvp in gameLevelData.zuHeZiDatas)
